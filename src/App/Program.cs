@@ -1,0 +1,41 @@
+namespace App
+{
+    using App.Feeds;
+    using App.Startup;
+
+    using System;
+
+    internal class Program
+    {
+        public static ReportWriter Reporter = new ReportWriter();
+        static void Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.WriteLine("Pas de nouvelles mise ā jour.");
+                Console.WriteLine();
+                Console.ReadKey();
+                return;
+            }
+            if (!StartupChecker.RunStartupChecks(args[0], Reporter))
+            {
+                Console.ReadKey();
+                return;
+            }
+            Console.WriteLine("Bienvenue dans Paticle.");
+            Console.WriteLine("  Addresse IP: 127.0.0.1:3000");
+            Console.WriteLine();
+            Console.WriteLine("                 - Console -                 ");
+            Console.WriteLine(" Écrivez une addresse IP correct comme: 192.168.2.36");
+            Console.WriteLine(" au cas où le serveur n'est pas en live pour tester");
+            Console.WriteLine(" le server IP de test sera 127.0.0.1");
+            DataLoader.Load();
+            Console.WriteLine();
+            Console.WriteLine("                - Database -                 ");
+            DataFeed feed = new DataFeed("GuideBot");
+            SessionManager.Items.Add(feed);
+            Console.WriteLine("Nous vous souhaitons bonne continuation");
+            Console.ReadKey();
+        }
+    }
+}
