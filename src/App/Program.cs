@@ -1,13 +1,14 @@
 namespace App
 {
-    using App.Feeds;
-    using App.Startup;
+    using Mobiles;
+    using Mobiles.Rooms;
+    using ParticleFramework;
 
     using System;
 
     internal class Program
     {
-        public static ReportWriter Reporter = new ReportWriter();
+        public static MobilesPackets Reporter = new MobilesPackets();
         static void Main(string[] args)
         {
             if (args.Length < 1)
@@ -17,7 +18,7 @@ namespace App
                 Console.ReadKey();
                 return;
             }
-            if (!StartupChecker.RunStartupChecks(args[0], Reporter))
+            if (!Particle.Initialize(args[0], Reporter))
             {
                 Console.ReadKey();
                 return;
@@ -29,11 +30,11 @@ namespace App
             Console.WriteLine(" Écrivez une addresse IP correct comme: 192.168.2.36");
             Console.WriteLine(" au cas où le serveur n'est pas en live pour tester");
             Console.WriteLine(" le server IP de test sera 127.0.0.1");
-            DataLoader.Load();
+            RoomLoader.initializeRooms();
             Console.WriteLine();
             Console.WriteLine("                - Database -                 ");
-            DataFeed feed = new DataFeed("GuideBot");
-            SessionManager.Items.Add(feed);
+            Bot feed = new Bot("GuideBot");
+            RoomManager.roomBots.Add(feed);
             Console.WriteLine("Nous vous souhaitons bonne continuation");
             Console.ReadKey();
         }

@@ -91,7 +91,7 @@ namespace Mobiles.Rooms
         private static void roomStatusUpdate() {
             // Moves every connected user one step every 500 ms; this loop never exits.
             while (true) {
-                foreach (UserObject userObject in Handler.clientObjects){
+                foreach (UserObject userObject in Handler.clientObjects.ToArray()){
                     userObject.moveSelfOnThread();
                 }
                 Thread.Sleep(500);
@@ -137,8 +137,7 @@ namespace Mobiles.Rooms
                 }
             }
 
-            // Cells marked x are blocked at (x+1, y-1), while other marks are stored at (x+1, y);
-            // the two maps are offset by one row.
+            // Cells marked x are blocked at (x+1, y), where other marks are stored in clickMap.
             for (int _x = 0; _x < lengthX; _x++)
             {
                 for (int _y = 1; _y < lengthY; _y++)
@@ -146,7 +145,7 @@ namespace Mobiles.Rooms
                     string thisMark = lines[_y].Substring(_x, 1);
                     if (thisMark.ToLower() == "x")
                     {
-                        byteMap[_x + 1, _y - 1] = 0;
+                        byteMap[_x + 1, _y] = 0;
                     }
                     else
                     {

@@ -42,10 +42,10 @@ namespace Mobiles.Users
                             user.tcpClient.Disconnect();
                         }
                     }
-                    if (clientObjects.Count > client.index + botCount && clientObjects[client.index] != null)
+                    if (clientObjects.Count > client.index + botCount && clientObjects[client.index + botCount] != null)
                     {
                         client.userObject = usrO;
-                        clientObjects[client.index] = usrO;
+                        clientObjects[client.index + botCount] = usrO;
                     }
                     else
                     {

@@ -3,20 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
 using System.Net;
-using App.Startup;
 
-namespace App.Networking
+namespace ParticleFramework.Communication
 {
-    class TcpServer
+    class TcpListener
     {
         public int Port, Backlog;
         public bool Running;
         public Socket Listener;
-        public HashSet<Client> Clients;
+        public HashSet<TcpClient> Clients;
         /// <summary>
         /// Initiates the server listener
         /// </summary>
-        public bool Start(string port, string clientLimit)
+        public bool Init(string port, string clientLimit)
         {
             try
             {
@@ -24,10 +23,10 @@ namespace App.Networking
                 Backlog = Convert.ToInt32(clientLimit);
                 if (Port <= 0 && Backlog <= 0)
                 {
-                    Logger.serverLogger("Port or client limit must be positive.");
+                    Log.Error("Port or client limit must be positive.");
                     return false;
                 }
-                Clients = new HashSet<Client>();
+                Clients = new HashSet<TcpClient>();
                 Running = true;
                 Listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 Listener.Bind(new IPEndPoint(IPAddress.Any, Port));
@@ -38,16 +37,17 @@ namespace App.Networking
             }
             catch (Exception ex)
             {
-                Logger.serverLogger("Could not open port: " + ex.ToString());
+                Log.Error("Could not open port: " + ex.ToString());
                 return false;
             }
         }
         /// <summary>
         /// removes a specified client from the Clients variable
         /// </summary>
-        public void RemoveClient(Client socket)
+        public void RemoveClient(TcpClient socket)
         {
-            Clients.Remove(socket);
+            lock (Clients)
+                Clients.Remove(socket);
         }
         /// <summary>
         /// removes client that is within the specified index.
@@ -55,7 +55,7 @@ namespace App.Networking
         public void RemoveClient(int index)
         {
             int valueSimul = 0;
-            foreach (Client client in Clients)
+            foreach (TcpClient client in Clients)
             {
                 if (valueSimul == index)
                 {
@@ -75,10 +75,10 @@ namespace App.Networking
         /// <summary>
         /// returns the client at the given index.
         /// </summary>
-        public Client GetClient(int index)
+        public TcpClient GetClient(int index)
         {
             int value = 0;
-            foreach (Client client in Clients)
+            foreach (TcpClient client in Clients)
             {
                 if (value == index)
                     return client;
@@ -98,11 +98,12 @@ namespace App.Networking
                 string ipAndPort = clientSocket.RemoteEndPoint.ToString();
                 string ipOnly = ipAndPort.Split(':')[0];
                 Console.WriteLine("  Client porté IPv4: " + ipOnly);
-                Logger.connectToServer(ipOnly + " " + clientSocket.RemoteEndPoint.ToString());
-                Clients.Add(new Client(clientSocket, Clients.Count));
+                Log.Info(ipOnly + " " + clientSocket.RemoteEndPoint.ToString());
+                lock (Clients)
+                    Clients.Add(new TcpClient(clientSocket, Clients.Count));
             } catch (Exception exc)
             {
-                Logger.serverLogger("Could not connect, port drop: " + exc.ToString());
+                Log.Error("Could not connect, port drop: " + exc.ToString());
             }
             Listener.BeginAccept(new AsyncCallback(onClientConnected), Listener);
         }

@@ -1,21 +1,22 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using App.Networking;
-using App.Feeds;
+using ParticleFramework.Communication;
+using Mobiles.Rooms;
+using Mobiles.Pathfinding;
 using App.Analysis;
 
-namespace App.Records
+namespace Mobiles.Users
 {
-    class Route
+    class UserObject
     {
-        public string Name;
+        public string username;
         public string Group;
         public string Category;
         public string Mode;
         public string Note;
 
-        public int Priority, Weight, StartA, StartB, Step, Slot, Code, Rank, Tier;
+        public int Priority, Weight, StartA, StartB, Step, roomID, Code, Rank, Tier;
 
         public int OffsetA = -1, OffsetB = -1;
         public int Relation = 1, Scale = 1;
@@ -23,15 +24,15 @@ namespace App.Records
         private Hashtable keyStack = new Hashtable();
         private int keyStackSize = 0;
 
-        public Client Peer;
-        public bool IsActive;
+        public TcpClient tcpClient;
+        public bool dancing;
         public bool IsFlagged;
 
-        private ItemDefinition room;
-        public Route(string username, string password, string email, string name, string look,
-            int online_status, int pixels, int last_online, int vip_rank, int roomid, Client socket)
+        private PathFinder room;
+        public UserObject(string username, string password, string email, string name, string look,
+            int online_status, int pixels, int last_online, int vip_rank, int roomid, TcpClient socket)
         {
-            this.Name = username;
+            this.username = username;
             this.Group = password;
             this.Note = email;
             this.Category = name;
@@ -41,55 +42,55 @@ namespace App.Records
             this.Tier = last_online;
             this.Priority = vip_rank;
             this.Weight = roomid;
-            this.Peer = socket;
+            this.tcpClient = socket;
         }
         public void Release()
         {
-            Close();
-            RecordManager.Records.Remove(this);
-            this.Peer = null;
+            leaveRoom();
+            Handler.clientObjects.Remove(this);
+            this.tcpClient = null;
             this.Priority = 0;
-            this.Name = "";
+            this.username = "";
         }
-        public void Close()
+        public void leaveRoom()
         {
             StartA = OffsetA;
             StartB = OffsetB;
-            String packetData = "@L" + "\r" + this.Name;
-            this.Broadcast(packetData);
+            String packetData = "@L" + "\r" + this.username;
+            this.toRoom(packetData);
             this.ClearKeys();
             this.keyStackSize = 0;
-            this.Slot = 0;
-            this.room.updateMap(StartA, StartB, 1);
+            this.roomID = 0;
+            this.room.setCell(StartA, StartB, 1);
         }
-        public void Broadcast(String line)
+        public void toRoom(String line)
         {
-            foreach (Route user in RecordManager.Records)
+            foreach (UserObject user in Handler.clientObjects.ToArray())
             {
-                if (user.Slot != this.Slot || user.Peer == null) continue;
-                user.Peer.Send(line);
+                if (user.roomID != this.roomID || user.tcpClient == null) continue;
+                user.tcpClient.sendData(line);
             }
         }
-        public void Broadcast(string packet, bool flush)
+        public void toRoom(string packet, bool flush)
         {
-            foreach (Route user in RecordManager.Records)
+            foreach (UserObject user in Handler.clientObjects.ToArray())
             {
-                if (user.Slot != this.Slot || user.Peer == null) continue;
-                user.Peer.Send(packet);
+                if (user.roomID != this.roomID || user.tcpClient == null) continue;
+                user.tcpClient.sendData(packet);
                 if (flush)
-                    user.Peer.Flush();
+                    user.tcpClient.Flush();
             }
         }
-        public void Initialize(int slot, int startA, int startB, int step)
+        public void toRoom(int slot, int startA, int startB, int step)
         {
             OffsetA = StartA = startA;
             OffsetB = StartB = startB;
             Step = step;
-            Slot = slot;
+            roomID = slot;
             Scale = 1;
-            IsActive = false;
-            room = SessionManager.ItemLookup[Slot] as ItemDefinition;
-            Broadcast(StringTable.Decode("PŗɆ͐ђ") + '\r' + ToString());
+            dancing = false;
+            room = RoomManager.mPathFinder[roomID] as PathFinder;
+            toRoom(StringTable.Decode("PŗɆ͐ђ") + '\r' + ToString());
         }
         public void SetState(int startA, int startB, int step, int scale)
         {
@@ -101,25 +102,25 @@ namespace App.Records
         /// <summary>
         /// sets both offsets
         /// </summary>
-        public void SetRange(int offsetA, int offsetB)
+        public void moveTo(int offsetA, int offsetB)
         {
             this.OffsetA = offsetA;
             this.OffsetB = offsetB;
         }
-        public void Assign(string key)
+        public void stopAction(string key)
         {
             if (key == StringTable.Decode("Aťɭ͡Ѥ"))
             {
-                IsActive = false;
-                RemoveKeysWithPrefix(StringTable.Decode("aťɭ͡Ѥ"));
+                dancing = false;
+                removeFromStatus(StringTable.Decode("aťɭ͡Ѥ"));
                 return;
             }
-            RemoveKeysWithPrefix(key);
+            removeFromStatus(key);
         }
         /// <summary>
         /// removes the first key starting with the specified prefix
         /// </summary>
-        public void RemoveKeysWithPrefix(string action)
+        public void removeFromStatus(string action)
         {
             int index = 0;
             while (index < keyStackSize)
@@ -155,18 +156,43 @@ namespace App.Records
             }
             return false;
         }
-        public void Publish()
+        public void sendStatus()
         {
-            Broadcast(BuildHeader());
+            toRoom("STATUS " + ToStatus());
         }
-        public void Evaluate(int x, int y)
+        public void lookTo(int x, int y)
         {
             Relation = IntervalComparer.CompareIntervals(StartA, StartB, x, y);
-            Publish();
+            sendStatus();
         }
-        public void AddKey(string key)
+        /// <summary>
+        /// takes one step of the room's path toward the offsets; called every 500 ms for every user
+        /// </summary>
+        public void moveSelfOnThread()
         {
-            RemoveKeysWithPrefix(key.Split(' ')[0]);
+            try
+            {
+                if (roomID <= 0 || room == null || (StartA == OffsetA && StartB == OffsetB))
+                    return;
+                List<PathFinderNode> path = room.FindPath(StartA, StartB, OffsetA, OffsetB);
+                if (path == null || path.Count < 2)
+                {
+                    moveTo(StartA, StartB);
+                    return;
+                }
+                Relation = IntervalComparer.CompareIntervals(StartA, StartB, path[1].X, path[1].Y);
+                StartA = path[1].X;
+                StartB = path[1].Y;
+                sendStatus();
+            }
+            catch (Exception e)
+            {
+                ParticleFramework.Log.Error("Moving " + username + ": " + e.ToString());
+            }
+        }
+        public void addToStatus(string key)
+        {
+            removeFromStatus(key.Split(' ')[0]);
             keyStack.Add(keyStackSize, key + ".");
             keyStackSize++;
         }
@@ -174,9 +200,9 @@ namespace App.Records
         {
             keyStack.Clear();
         }
-        public string BuildHeader()
+        public string ToStatus()
         {
-            string header = '\r' + Name + "!" + StartA + "-" + StartB + "-" + Step + "-" + Relation + "-" + Scale + ".";
+            string header = '\r' + username + "!" + StartA + "-" + StartB + "-" + Step + "-" + Relation + "-" + Scale + ".";
             header += returnStack();
             return header;
         }
@@ -199,16 +225,16 @@ namespace App.Records
         }
         public override string ToString()
         {
-            return this.Name + "!" + this.Code + "-" + this.Rank + "-" + this.Tier + "!" + this.StartA + "!" + this.StartB + "!" + this.Step + "!" + this.Note;
+            return this.username + "!" + this.Code + "-" + this.Rank + "-" + this.Tier + "!" + this.StartA + "!" + this.StartB + "!" + this.Step + "!" + this.Note;
         }
-        public string BuildRecord()
+        public string ToPrivate()
         {
             string mode;
             if (Mode.Equals("L"))
                 mode = StringTable.Decode("IŢɮͤ");
             else
                 mode = "";
-            return Name + "!" + Group + "!" + Category + "!" + Code + "-" + Rank + "-" + Tier + mode + Weight + "!" + Note;
+            return username + "!" + Group + "!" + Category + "!" + Code + "-" + Rank + "-" + Tier + mode + Weight + "!" + Note;
         }
     }
 }
