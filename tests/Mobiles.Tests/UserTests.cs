@@ -65,6 +65,9 @@ namespace Mobiles.Tests
                 client.Send("UPDATE pw " + other.Name + "@test 1/1/1 a b Male c 20 x");
                 client.Expect("ERROR That email is already registered!");
                 client.Send("UPDATE newpw new" + client.Name + "@test 2/3/4 a b Female c 33 a new mission");
+                // UPDATE has no answer: the next packet's answer shows that it is done
+                client.Send("DISCOSTART");
+                client.Expect("SPOTTY1");
 
                 using (TestClient again = new TestClient())
                 {
