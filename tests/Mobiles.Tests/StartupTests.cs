@@ -1,5 +1,6 @@
 using System.IO;
 using Mobiles;
+using Mobiles.Rooms;
 using ParticleFramework;
 using Xunit;
 
@@ -20,6 +21,14 @@ namespace Mobiles.Tests
             File.WriteAllText(properties, File.ReadAllText(TestServer.PropertiesPath).Replace("db.pass=", "db.pass=wrong"));
             Assert.False(Particle.Initialize(properties, new MobilesPackets()));
             File.Delete(properties);
+        }
+
+        [Fact]
+        public void RoomAfterAGapInTheIdsIsFoundByItsId()
+        {
+            TestServer.Start();
+            Assert.Equal("terrace", RoomManager.roomData[3][0]);
+            Assert.Equal(1, RoomManager.seatMaps[3][3, 2]);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using Mobiles;
 using Mobiles.Rooms;
 using ParticleFramework;
+using ParticleFramework.Storage;
 using Xunit;
 
 // Every test talks to one server, started once in this process the way Program starts it.
@@ -35,6 +36,8 @@ namespace Mobiles.Tests
             if (started)
                 return;
             Assert.True(Particle.Initialize(PropertiesPath, new MobilesPackets()));
+            // room 3 comes after a gap in the room ids
+            DBManager.database.noCommand("INSERT IGNORE INTO `rooms` SELECT 3, 'terrace', `maxusers`, 2, `doorx`, `doory`, `doorz`, '1 chair 3 2 2 1', `heightmap` FROM `rooms` WHERE `id` = 1");
             RoomLoader.initializeRooms();
             RoomManager.roomBots.Add(new Bot("GuideBot"));
             started = true;

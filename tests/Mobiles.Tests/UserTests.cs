@@ -1,4 +1,5 @@
 using Xunit;
+using Mobiles.Users;
 
 namespace Mobiles.Tests
 {
@@ -44,6 +45,19 @@ namespace Mobiles.Tests
         }
 
         [Fact]
+        public void SecondLoginEndsTheFirstSession()
+        {
+            using (TestClient first = TestClient.Registered())
+            using (TestClient second = new TestClient())
+            {
+                second.Send("LOGIN " + first.Name + " pw");
+                second.Expect("USERS");
+                Assert.True(first.WaitClosed());
+                Assert.Single(Handler.clientObjects, user => user.username == first.Name);
+            }
+        }
+
+        [Fact]
         public void RegisterRefusesTakenNameOrEmail()
         {
             using (TestClient first = TestClient.Registered())
@@ -73,6 +87,8 @@ namespace Mobiles.Tests
                 {
                     again.Send("INFORETRIEVE " + client.Name + " newpw");
                     Assert.Equal("USEROBJECT\r" + client.Name + "!newpw!new" + client.Name + "@test!2-3-433!a new mission", again.Expect("USEROBJECT"));
+                    // a login of the same user ends the earlier session
+                    Assert.True(client.WaitClosed());
                 }
             }
         }

@@ -35,8 +35,10 @@ namespace App.Feeds
             RecordManager.Records.Add(this.Channel);
             StartOffset = Convert.ToInt32(reader["x"]);
             EndOffset = Convert.ToInt32(reader["y"]);
+            reader.Close();
             Channel.Initialize(genus, StartOffset, EndOffset, Convert.ToInt32(SessionManager.Rows[genus][5]));
             path = new Thread(updatePath);
+            path.IsBackground = true;
             path.Start();
             RecordManager.RecordOffset++;
         }
@@ -120,7 +122,7 @@ namespace App.Feeds
         {
             MySqlCommand command = DatabaseManager.Database.getCommand("SELECT * FROM users WHERE username=@username;");
             command.Parameters.AddWithValue("@username", username);
-            MySqlDataReader reader = command.ExecuteReader();
+            using MySqlDataReader reader = command.ExecuteReader();
             reader.Read();
             return new Route(reader[StringTable.Decode("jŢɯͤ")].ToString(), reader["password"].ToString(), reader["mail"].ToString(), reader[StringTable.Decode("`ũɢͫѭ")].ToString(), reader[StringTable.Decode("pŧɹ")].ToString(), Convert.ToInt32(reader["online_status"]), Convert.ToInt32(reader["pixels"]), Convert.ToInt32(reader[StringTable.Decode("lŦɣͥ")]), Convert.ToInt32(reader[StringTable.Decode("vŢɬͪ")]), Convert.ToInt32(reader[StringTable.Decode("bťɤ")]), null);
         }

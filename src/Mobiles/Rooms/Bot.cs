@@ -41,9 +41,11 @@ namespace Mobiles.Rooms
             Handler.clientObjects.Add(this.userObject);
             startX = Convert.ToInt32(botQuery["startx"]);
             startY = Convert.ToInt32(botQuery["starty"]);
+            DBManager.database.closeClient();
             userObject.toRoom(room, startX, startY, Convert.ToInt32(RoomManager.roomData[room][5]));
 
             movementThread = new Thread(new ThreadStart(this.moveandChat));
+            movementThread.IsBackground = true;
             movementThread.Start();
             Handler.botCount++;
         }
@@ -164,6 +166,7 @@ namespace Mobiles.Rooms
             userQuery.Read();
 
             UserObject ab = new UserObject(userQuery["name"].ToString(), userQuery["password"].ToString(), userQuery["mission"].ToString(), userQuery["email"].ToString(), userQuery["sex"].ToString(), Convert.ToInt32(userQuery["pants"]), Convert.ToInt32(userQuery["shirt"]), Convert.ToInt32(userQuery["head"]), Convert.ToInt32(userQuery["rank"]), Convert.ToInt32(userQuery["age"]), null);
+            DBManager.database.closeClient();
             return ab;
         }
     }

@@ -25,6 +25,11 @@ namespace Mobiles.Rooms
                 // reads slots 2 to 6 by these positions.
                 string[] data = new string[7]; // amount of required info for a room
                 int id = Convert.ToInt32(reader["id"].ToString());
+                // Ids with gaps get null slots, so that each id still indexes the lists directly.
+                while (RoomManager.roomData.Count < id) {
+                    RoomManager.roomData.Add(null);
+                    RoomManager.seatMaps.Add(null);
+                }
                 data[0] = reader["layout"].ToString(); data[1] = reader["maxusers"].ToString(); data[2] = reader["decorid"].ToString();
                 data[3] = reader["doorx"].ToString(); data[4] = reader["doory"].ToString(); data[5] = reader["doorz"].ToString();
                 data[6] = reader["objects"].ToString();

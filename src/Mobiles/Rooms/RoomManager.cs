@@ -46,8 +46,7 @@ namespace Mobiles.Rooms
                     if (client.userObject.roomID > 0)
                         client.userObject.leaveRoom();
                     client.sendData("HEIGHTMAP " + roomMaps[roomID + "_text"].ToString());
-                    // roomData is indexed directly by room id, so ids must match list positions;
-                    // slot 0 holds null.
+                    // roomData is indexed directly by room id; slots without a room hold null.
                     client.sendData("OBJECTS " + Convert.ToInt32(roomData[roomID][2]) + '\r' + roomData[roomID][6]);
                     client.userObject.toRoom(roomID, Convert.ToInt32(roomData[roomID][3]), Convert.ToInt32(roomData[roomID][4]), Convert.ToInt32(roomData[roomID][5]));
                     sendUserList(client);
@@ -61,6 +60,7 @@ namespace Mobiles.Rooms
 
         public static void setupThreads() {
             roomStatusThread = new Thread(new ThreadStart(roomStatusUpdate));
+            roomStatusThread.IsBackground = true;
             roomStatusThread.Start();
         }
 
@@ -153,8 +153,7 @@ namespace Mobiles.Rooms
                     }
                 }
             }
-            // seatMaps is appended in load order, so its index equals the room id only when ids
-            // run 1, 2, 3 without gaps.
+            // RoomLoader pads seatMaps with null up to the room id, so its index equals the room id.
             seatMaps.Add(seatMap);
             // A room id parsed twice throws here, since Hashtable.Add rejects duplicate keys.
             roomMaps.Add(roomID, clickMap);

@@ -35,11 +35,11 @@ namespace Mobiles.Users
                     visitCommand.Parameters.AddWithValue("@name", username);
                     visitCommand.ExecuteNonQuery();
                     UserObject usrO = newObject(username, password, client);
-                    foreach (UserObject user in clientObjects)
+                    foreach (UserObject user in clientObjects.ToArray())
                     {
-                        if (user.username == usrO.username && usrO.tcpClient != client)
+                        if (user.username == usrO.username && user.tcpClient != client)
                         {
-                            user.tcpClient.Disconnect();
+                            user.tcpClient?.Disconnect();
                         }
                     }
                     if (clientObjects.Count > client.index + botCount && clientObjects[client.index + botCount] != null)

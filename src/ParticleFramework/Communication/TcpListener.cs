@@ -21,7 +21,7 @@ namespace ParticleFramework.Communication
             {
                 Port = Convert.ToInt32(port);
                 Backlog = Convert.ToInt32(clientLimit);
-                if (Port <= 0 && Backlog <= 0)
+                if (Port <= 0 || Backlog <= 0)
                 {
                     Log.Error("Port or client limit must be positive.");
                     return false;
