@@ -15,10 +15,10 @@ namespace Mobiles.Tests
                 string line = client.Expect("CHAT\rGuideBot ", 30);
                 Assert.Contains(line.Substring("CHAT\rGuideBot ".Length), RoomManager.roomBots[0].botShouts);
                 Bot bot = RoomManager.roomBots[0];
-                int x = bot.userObject.OffsetA, y = bot.userObject.OffsetB;
+                int x = bot.userObject.GoalX, y = bot.userObject.GoalY;
                 Assert.Contains(x + "," + y, new[] { "9,2", (bot.startX + 3) + "," + bot.startY, bot.startX + "," + bot.startY });
                 // while a drink is handed over the bot keeps its goal and may stand on it already
-                if (bot.userObject.StartA != x || bot.userObject.StartB != y)
+                if (bot.userObject.X != x || bot.userObject.Y != y)
                     client.Expect("STATUS \rGuideBot!" + x + "-" + y + "-", 5);
             }
         }

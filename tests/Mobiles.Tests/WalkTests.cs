@@ -31,7 +31,7 @@ namespace Mobiles.Tests
                 client.Send("Move 9 3");
                 Thread.Sleep(1500);
                 UserObject user = Handler.clientObjects.ToArray().First(u => u.username == client.Name);
-                Assert.Equal(new[] { 8, 1, 8, 1 }, new[] { user.StartA, user.StartB, user.OffsetA, user.OffsetB });
+                Assert.Equal(new[] { 8, 1, 8, 1 }, new[] { user.X, user.Y, user.GoalX, user.GoalY });
             }
         }
 

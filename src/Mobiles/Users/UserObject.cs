@@ -11,15 +11,15 @@ namespace Mobiles.Users
     class UserObject
     {
         public string username;
-        public string Group;
-        public string Category;
-        public string Mode;
-        public string Note;
+        public string Password;
+        public string Email;
+        public string Sex;
+        public string Mission;
 
-        public int Priority, Weight, StartA, StartB, Step, roomID, Code, Rank, Tier;
+        public int Rank, Age, X, Y, Z, roomID, Pants, Shirt, Head;
 
-        public int OffsetA = -1, OffsetB = -1;
-        public int Relation = 1, Scale = 1;
+        public int GoalX = -1, GoalY = -1;
+        public int Rotation = 1, Scale = 1;
 
         private Hashtable keyStack = new Hashtable();
         private int keyStackSize = 0;
@@ -29,19 +29,19 @@ namespace Mobiles.Users
         public bool IsFlagged;
 
         private PathFinder room;
-        public UserObject(string username, string password, string email, string name, string look,
-            int online_status, int pixels, int last_online, int vip_rank, int roomid, TcpClient socket)
+        public UserObject(string username, string password, string mission, string email, string sex,
+            int pants, int shirt, int head, int rank, int age, TcpClient socket)
         {
             this.username = username;
-            this.Group = password;
-            this.Note = email;
-            this.Category = name;
-            this.Mode = look;
-            this.Code = online_status;
-            this.Rank = pixels;
-            this.Tier = last_online;
-            this.Priority = vip_rank;
-            this.Weight = roomid;
+            this.Password = password;
+            this.Mission = mission;
+            this.Email = email;
+            this.Sex = sex;
+            this.Pants = pants;
+            this.Shirt = shirt;
+            this.Head = head;
+            this.Rank = rank;
+            this.Age = age;
             this.tcpClient = socket;
         }
         public void Release()
@@ -49,19 +49,19 @@ namespace Mobiles.Users
             leaveRoom();
             Handler.clientObjects.Remove(this);
             this.tcpClient = null;
-            this.Priority = 0;
+            this.Rank = 0;
             this.username = "";
         }
         public void leaveRoom()
         {
-            StartA = OffsetA;
-            StartB = OffsetB;
+            X = GoalX;
+            Y = GoalY;
             String packetData = "@L" + "\r" + this.username;
             this.toRoom(packetData);
             this.ClearKeys();
             this.keyStackSize = 0;
             this.roomID = 0;
-            this.room.setCell(StartA, StartB, 1);
+            this.room.setCell(X, Y, 1);
         }
         public void toRoom(String line)
         {
@@ -81,31 +81,31 @@ namespace Mobiles.Users
                     user.tcpClient.Flush();
             }
         }
-        public void toRoom(int slot, int startA, int startB, int step)
+        public void toRoom(int id, int x, int y, int z)
         {
-            OffsetA = StartA = startA;
-            OffsetB = StartB = startB;
-            Step = step;
-            roomID = slot;
+            GoalX = X = x;
+            GoalY = Y = y;
+            Z = z;
+            roomID = id;
             Scale = 1;
             dancing = false;
             room = RoomManager.mPathFinder[roomID] as PathFinder;
             toRoom(StringTable.Decode("PŗɆ͐ђ") + '\r' + ToString());
         }
-        public void SetState(int startA, int startB, int step, int scale)
+        public void SetState(int x, int y, int z, int scale)
         {
-            StartA = startA;
-            StartB = startB;
-            Step = step;
+            X = x;
+            Y = y;
+            Z = z;
             Scale = scale;
         }
         /// <summary>
-        /// sets both offsets
+        /// sets the goal that moveSelfOnThread walks to
         /// </summary>
-        public void moveTo(int offsetA, int offsetB)
+        public void moveTo(int goalX, int goalY)
         {
-            this.OffsetA = offsetA;
-            this.OffsetB = offsetB;
+            this.GoalX = goalX;
+            this.GoalY = goalY;
         }
         public void stopAction(string key)
         {
@@ -162,27 +162,27 @@ namespace Mobiles.Users
         }
         public void lookTo(int x, int y)
         {
-            Relation = IntervalComparer.CompareIntervals(StartA, StartB, x, y);
+            Rotation = IntervalComparer.CompareIntervals(X, Y, x, y);
             sendStatus();
         }
         /// <summary>
-        /// takes one step of the room's path toward the offsets; called every 500 ms for every user
+        /// takes one step of the room's path toward the goal; called every 500 ms for every user
         /// </summary>
         public void moveSelfOnThread()
         {
             try
             {
-                if (roomID <= 0 || room == null || (StartA == OffsetA && StartB == OffsetB))
+                if (roomID <= 0 || room == null || (X == GoalX && Y == GoalY))
                     return;
-                List<PathFinderNode> path = room.FindPath(StartA, StartB, OffsetA, OffsetB);
+                List<PathFinderNode> path = room.FindPath(X, Y, GoalX, GoalY);
                 if (path == null || path.Count < 2)
                 {
-                    moveTo(StartA, StartB);
+                    moveTo(X, Y);
                     return;
                 }
-                Relation = IntervalComparer.CompareIntervals(StartA, StartB, path[1].X, path[1].Y);
-                StartA = path[1].X;
-                StartB = path[1].Y;
+                Rotation = IntervalComparer.CompareIntervals(X, Y, path[1].X, path[1].Y);
+                X = path[1].X;
+                Y = path[1].Y;
                 sendStatus();
             }
             catch (Exception e)
@@ -202,7 +202,7 @@ namespace Mobiles.Users
         }
         public string ToStatus()
         {
-            string header = '\r' + username + "!" + StartA + "-" + StartB + "-" + Step + "-" + Relation + "-" + Scale + ".";
+            string header = '\r' + username + "!" + X + "-" + Y + "-" + Z + "-" + Rotation + "-" + Scale + ".";
             header += returnStack();
             return header;
         }
@@ -225,16 +225,16 @@ namespace Mobiles.Users
         }
         public override string ToString()
         {
-            return this.username + "!" + this.Code + "-" + this.Rank + "-" + this.Tier + "!" + this.StartA + "!" + this.StartB + "!" + this.Step + "!" + this.Note;
+            return this.username + "!" + this.Pants + "-" + this.Shirt + "-" + this.Head + "!" + this.X + "!" + this.Y + "!" + this.Z + "!" + this.Mission;
         }
         public string ToPrivate()
         {
             string mode;
-            if (Mode.Equals("L"))
+            if (Sex.Equals("L"))
                 mode = StringTable.Decode("IŢɮͤ");
             else
                 mode = "";
-            return username + "!" + Group + "!" + Category + "!" + Code + "-" + Rank + "-" + Tier + mode + Weight + "!" + Note;
+            return username + "!" + Password + "!" + Email + "!" + Pants + "-" + Shirt + "-" + Head + mode + Age + "!" + Mission;
         }
     }
 }
