@@ -8,7 +8,7 @@ namespace App
 
     internal class Program
     {
-        public static MobilesPackets Reporter = new MobilesPackets();
+        public static MobilesPackets Packets = new MobilesPackets();
         static void Main(string[] args)
         {
             if (args.Length < 1)
@@ -18,7 +18,7 @@ namespace App
                 Console.ReadKey();
                 return;
             }
-            if (!Particle.Initialize(args[0], Reporter))
+            if (!Particle.Initialize(args[0], Packets))
             {
                 Console.ReadKey();
                 return;
@@ -33,8 +33,8 @@ namespace App
             RoomLoader.initializeRooms();
             Console.WriteLine();
             Console.WriteLine("                - Database -                 ");
-            Bot feed = new Bot("GuideBot");
-            RoomManager.roomBots.Add(feed);
+            Bot bot = new Bot("GuideBot");
+            RoomManager.roomBots.Add(bot);
             Console.WriteLine("Nous vous souhaitons bonne continuation");
             Console.ReadKey();
         }

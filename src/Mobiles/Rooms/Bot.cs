@@ -165,9 +165,9 @@ namespace Mobiles.Rooms
             MySqlDataReader userQuery = userCommand.ExecuteReader();
             userQuery.Read();
 
-            UserObject ab = new UserObject(userQuery["name"].ToString(), userQuery["password"].ToString(), userQuery["mission"].ToString(), userQuery["email"].ToString(), userQuery["sex"].ToString(), Convert.ToInt32(userQuery["pants"]), Convert.ToInt32(userQuery["shirt"]), Convert.ToInt32(userQuery["head"]), Convert.ToInt32(userQuery["rank"]), Convert.ToInt32(userQuery["age"]), null);
+            UserObject user = new UserObject(userQuery["name"].ToString(), userQuery["password"].ToString(), userQuery["mission"].ToString(), userQuery["email"].ToString(), userQuery["sex"].ToString(), Convert.ToInt32(userQuery["pants"]), Convert.ToInt32(userQuery["shirt"]), Convert.ToInt32(userQuery["head"]), Convert.ToInt32(userQuery["rank"]), Convert.ToInt32(userQuery["age"]), null);
             DBManager.database.closeClient();
-            return ab;
+            return user;
         }
     }
 }

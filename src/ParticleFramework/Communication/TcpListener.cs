@@ -54,15 +54,15 @@ namespace ParticleFramework.Communication
         /// </summary>
         public void RemoveClient(int index)
         {
-            int valueSimul = 0;
+            int position = 0;
             foreach (TcpClient client in Clients)
             {
-                if (valueSimul == index)
+                if (position == index)
                 {
                     Clients.Remove(client);
                     break;
                 }
-                valueSimul++;
+                position++;
             }
         }
         /// <summary>
