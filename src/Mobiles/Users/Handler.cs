@@ -229,8 +229,7 @@ namespace Mobiles.Users
 
         public static UserObject newObject(string username, string password, TcpClient tClient)
         {
-            ParticleFramework.Storage.Database database = ParticleFramework.Storage.DBManager.database;
-            MySqlCommand command = database.getCommand("SELECT * FROM `users` WHERE `name` = @name AND `password` = @password LIMIT 1");
+            MySqlCommand command = DBManager.database.getCommand("SELECT * FROM `users` WHERE `name` = @name AND `password` = @password LIMIT 1");
             command.Parameters.AddWithValue("@name", username);
             command.Parameters.AddWithValue("@password", password);
             System.Data.IDataReader reader = command.ExecuteReader();
